@@ -1,0 +1,7 @@
+namespace PxForms
+{
+    public partial class DeviceRegister
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}
