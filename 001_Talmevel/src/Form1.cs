@@ -3,7 +3,7 @@ using System.IO;
 using Talmevel.com.talmevel.its;
 using Org.Mentalis.Files;
 using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 
 
 namespace Talmevel
@@ -153,6 +153,14 @@ namespace Talmevel
 			base.OnActivated(e);
 		}
 
+		protected override void OnShown(System.EventArgs e)
+		{
+			// Under X with no window manager (Xvfb) a shown form is never activated, so the run
+			// starts here too; _FirstActivate still limits it to one.
+			base.OnShown(e);
+			OnActivated(e);
+		}
+
 
 		//=====================================
 		//Read a string from file and streamit
@@ -198,7 +206,7 @@ namespace Talmevel
 			wsr = new ITSReturn();
 
 			//Set Service url
-			ws.Url = @"https://its.talmevel.com/ITS/ITSWS.asmx";
+			ws.Url = System.Configuration.ConfigurationManager.AppSettings["ITSWSUrl"] ?? @"https://its.talmevel.com/ITS/ITSWS.asmx";
 
 			if(StartMode == TALMEVEL_AUTHENTICATE)
 			   Talmevel_Authenticate();
