@@ -62,7 +62,7 @@ namespace Talmevel.Tests
         {
             string script = "mono Talmevel.exe \"$@\" & p=$!; n=0; " +
                 "while kill -0 $p 2>/dev/null; do sleep 0.5; " +
-                "if [ $(xdotool search --name '^ObmeVio$' 2>/dev/null | wc -l) -ge 2 ]; then n=$((n+1)); xdotool key Return; sleep 1; fi; done; " +
+                "if [ $(xdotool search --name \"^ObmeVio$\" 2>/dev/null | wc -l) -ge 2 ]; then n=$((n+1)); xdotool key Return; sleep 1; fi; done; " +
                 "echo boxes=$n";
             var psi = new ProcessStartInfo("xvfb-run", "-a sh -c '" + script + "' talmevel");
             foreach (string a in args)

@@ -7,7 +7,6 @@ using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using FeeImporter.DB;
-using Pelnomex.Utils.SyntaxLibrary;
 using Pelnomex.Utils.FileClasses;
 using Pelnomex.Utils.LogClasses;
 
@@ -93,9 +92,7 @@ namespace FeeImporter.Classes
                     catch (Exception ex)
                     {
                         StringBuilder sb = new StringBuilder();
-                        // The {0} placeholder is never filled by string.Format, so it is logged as
-                        // literal text.
-                        sb.Append("DbType error :{0} Could not set the DB Type\r\n");
+                        sb.Append(string.Format("DbType error :{0} Could not set the DB Type\r\n", ex.Message));
                         sb.Append(string.Format("Cuase :{0} \r\n", "Most likely cause of this is that the database service is not running or the database/service cannot be found"));
                         Log.LogThis(sb.ToString(), eloglevel.error);
                         // Rethrows after logging so the caller sees the constructor's own
