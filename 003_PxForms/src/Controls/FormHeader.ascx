@@ -1,0 +1,2 @@
+<%@ Control Language="C#" AutoEventWireup="true" CodeBehind="FormHeader.ascx.cs" Inherits="PxForms.Controls.FormHeader" %>
+<h3>PxForms</h3>

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="PictureViewer.aspx.cs" Inherits="PxForms.PictureViewer" %>
