@@ -14,7 +14,11 @@ SURVEY_DATA=${SURVEY_DATA:-$root/stubs/SurveyDataService/data}
 stop() {
   [ -f "$dir/nginx.pid" ] && nginx -c "$dir/nginx.conf" -s stop 2>/dev/null || true
   for p in mono survey; do
-    [ -f "$dir/$p.pid" ] && kill "$(cat "$dir/$p.pid")" 2>/dev/null || true
+    if [ -f "$dir/$p.pid" ]; then
+      pid=$(cat "$dir/$p.pid")
+      kill "$pid" 2>/dev/null || true
+      while kill -0 "$pid" 2>/dev/null; do sleep 0.2; done
+    fi
   done
   rm -f "$dir/nginx.pid" "$dir/mono.pid" "$dir/survey.pid"
 }

@@ -5,9 +5,24 @@
         <asp:ListItem Value="en-CA" Text="English" />
         <asp:ListItem Value="fr-CA" Text="Français" />
     </asp:DropDownList>
+    <input type="button" id="PreviousPage" value="&lt; Previous" onclick="turnPage(-1)" />
+    <input type="button" id="NextPage" value="Next &gt;" onclick="turnPage(1)" />
+    <asp:Button ID="SubmitButton" runat="server" Text="Submit" OnClick="SubmitClick" />
+    <script type="text/javascript">
+        // The form's pages are the panels Page0, Page1, ...; one is shown at a time.
+        var currentPage = 0;
+        function turnPage(step) {
+            var next = document.getElementById('Page' + (currentPage + step));
+            if (!next) return;
+            document.getElementById('Page' + currentPage).style.display = 'none';
+            next.style.display = 'block';
+            currentPage += step;
+        }
+    </script>
 </asp:Content>
 <asp:Content ID="AreaContent" ContentPlaceHolderID="FormArea" runat="server">
     <asp:HiddenField ID="hiddenKey" runat="server" />
-    <asp:PlaceHolder ID="c_placeholder" runat="server" />
-    <asp:Button ID="SubmitButton" runat="server" Text="Submit" OnClick="SubmitClick" />
+    <div style="position: relative">
+        <asp:PlaceHolder ID="c_placeholder" runat="server" />
+    </div>
 </asp:Content>

@@ -596,6 +596,9 @@ namespace PxForms
                         // All radio buttons under one question container share a group name, so
                         // only one per question can be selected.
                         radioButton.GroupName = container.Parent.ClientID;
+                        // Under Mono a radio button inside the master's content gets its posted
+                        // value back only when it has a server ID of its own.
+                        radioButton.ID = "Radio" + controlReader["ID"];
                     }
                     else if (controlReader.LocalName.Contains("PXCheckBox"))
                     {
@@ -819,8 +822,9 @@ namespace PxForms
                                     {
                                         ReadColor(lineReader.ReadSubtree(), out propAsSigPad.line_color_A, out propAsSigPad.line_color_R, out propAsSigPad.line_color_G, out propAsSigPad.line_color_B);
                                     }
-                                    else if (lineReader.LocalName == "Color")
+                                    else if (lineReader.LocalName == "Thickness")
                                     {
+                                        lineReader.Read();
                                         Int32.TryParse(lineReader.Value, out propAsSigPad.line_thickness);
                                     }
                                 }
