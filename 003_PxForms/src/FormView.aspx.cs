@@ -61,6 +61,14 @@ namespace PxForms
         }
 
         /// <summary>
+        /// Renders without indenting, so a multi-line text box posts back its text as typed
+        /// </summary>
+        protected override HtmlTextWriter CreateHtmlTextWriter(TextWriter tw)
+        {
+            return new HtmlTextWriter(tw, string.Empty);
+        }
+
+        /// <summary>
         /// Handles webform Loading event
         /// </summary>
         /// <param name="sender"></param>

@@ -108,13 +108,19 @@ namespace PxForms.Tests
         [Fact]
         public void Locale_FrenchChangesTheDateDisplayAndTheDateCheck()
         {
-            var browser = OpenForm().Post(new Dictionary<string, string> { { "Locale", "fr-CA" } });
+            var browser = OpenForm().Post(new Dictionary<string, string> { { "Locale", "fr-CA" }, { "AnswerPanel6TextArea", "Great service" } });
             Assert.Matches("class=\"Date\"[^>]*>\\d{2}/\\d{2}/\\d{4} ", browser.Html);
-            browser.Post(Answers("2027-01-15"));
+            // The text typed before the postbacks is posted back as the page rendered it.
+            var answers = Answers("2027-01-15");
+            answers.Remove("AnswerPanel6TextArea");
+            browser.Post(answers);
             Assert.Contains("alert('Some answers are not valid. Please check the form again.')", browser.Html);
-            browser.Post(Answers("15/01/2027"));
+            answers["AnswerPanel8TextArea"] = "15/01/2027";
+            browser.Post(answers);
             Assert.EndsWith("/default.aspx", browser.Url);
-            Assert.Contains("<Answer ID=\"8\">20270115</Answer>", File.ReadAllText(Browser.Answers().Last()));
+            string saved = File.ReadAllText(Browser.Answers().Last());
+            Assert.Contains("<Answer ID=\"8\">20270115</Answer>", saved);
+            Assert.Contains("<Answer ID=\"6\">Great service</Answer>", saved);
         }
 
         // P4
