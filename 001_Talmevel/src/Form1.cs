@@ -271,13 +271,14 @@ namespace Talmevel
 			try
 			{
 				ToDebug("SendRequest");
-				string  sEncodedRequest   = string.Empty;      
+				string  sEncodedRequest   = Convert.ToBase64String(StreamFile(strClaimFile));      
 			
 				wsr = ws.SendRequest(strUserID, strPassword, strMessageType, sEncodedRequest);
 				ErrorCode = wsr.ErrorCode;
 				byte [] bBinaryResponse   = null;
 				bBinaryResponse = Convert.FromBase64String(wsr.Response);
-				HandleResponse(ErrorCode, bBinaryResponse.ToString(), true);
+				File.WriteAllBytes(strRes, bBinaryResponse);
+				HandleResponse(ErrorCode, System.Text.Encoding.Default.GetString(bBinaryResponse), true);
 			}
 			catch(Exception ex)
 			{

@@ -75,11 +75,15 @@ namespace ITS
 		[WebMethod]
 		public ITSReturn SendRequest(string sUserID, string sPassword, string sMessageType, string sEncodedRequest)
 		{
-			if (!CheckUser(sUserID, sPassword))
-				return InvalidLogin();
-			byte[] request = Convert.FromBase64String(sEncodedRequest ?? "");
-			string reply = string.Format("{0} request of {1} bytes received from {2}", sMessageType, request.Length, sUserID);
-			return Result(0, Convert.ToBase64String(Encoding.ASCII.GetBytes(reply)));
+			// Every answer, the wrong-login one included, comes back in Base64.
+			ITSReturn r = InvalidLogin();
+			if (CheckUser(sUserID, sPassword))
+			{
+				byte[] request = Convert.FromBase64String(sEncodedRequest ?? "");
+				r = Result(0, string.Format("{0} request of {1} bytes received from {2}", sMessageType, request.Length, sUserID));
+			}
+			r.Response = Convert.ToBase64String(Encoding.ASCII.GetBytes(r.Response));
+			return r;
 		}
 
 		[WebMethod]

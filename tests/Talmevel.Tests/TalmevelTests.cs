@@ -35,14 +35,23 @@ namespace Talmevel.Tests
             Assert.Equal(1, ws.Authenticate(user, "old").ErrorCode);
         }
 
-        // T3: a reply that is not Base64 would end in an error box.
+        // T3: the request file sent, the decoded answer kept; a wrong password shown and written readably.
         [Fact]
-        public void SendRequest_DecodesTheReplyWithoutError()
+        public void SendRequest_SendsTheFileAndKeepsTheAnswer_WrongPasswordIsReadable()
         {
             string user = TalmevelRun.NewUser("pw");
-            var run = new TalmevelRun().Start("6", user, "pw", "270");
+            var run = new TalmevelRun();
+            File.WriteAllText(run.PathOf("req270.txt"), "ISA*00*eligibility");
+            run.Start("6", user, "pw", "270", run.PathOf("req270.txt"));
             Assert.Equal(0, run.Boxes);
-            Assert.Equal("", run.Read("ObmeVioLog.txt"));
+            Assert.Equal("270 request of 18 bytes received from " + user, run.Read("ObmeVioRes.txt"));
+
+            var bad = new TalmevelRun();
+            File.WriteAllText(bad.PathOf("req270.txt"), "ISA*00*eligibility");
+            bad.Start("6", user, "nope", "270", bad.PathOf("req270.txt"));
+            Assert.Equal(1, bad.Boxes);
+            Assert.Contains("ErrorCode=1", bad.Read("ObmeVio.ini"));
+            Assert.Contains("RespMessage=Invalid user ID or password.", bad.Read("ObmeVio.ini"));
         }
 
         // T4, with the zip name rule (a dot replaced, no dot appended).
