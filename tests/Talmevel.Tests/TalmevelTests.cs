@@ -46,12 +46,10 @@ namespace Talmevel.Tests
             Assert.Equal(0, run.Boxes);
             Assert.Equal("270 request of 18 bytes received from " + user, run.Read("ObmeVioRes.txt"));
 
-            var bad = new TalmevelRun();
-            File.WriteAllText(bad.PathOf("req270.txt"), "ISA*00*eligibility");
-            bad.Start("6", user, "nope", "270", bad.PathOf("req270.txt"));
-            Assert.Equal(1, bad.Boxes);
-            Assert.Contains("ErrorCode=1", bad.Read("ObmeVio.ini"));
-            Assert.Contains("RespMessage=Invalid user ID or password.", bad.Read("ObmeVio.ini"));
+            run.Start("6", user, "nope", "270", run.PathOf("req270.txt"));
+            Assert.Equal(1, run.Boxes);
+            Assert.Contains("ErrorCode=1", run.Read("ObmeVio.ini"));
+            Assert.Contains("RespMessage=Invalid user ID or password.", run.Read("ObmeVio.ini"));
         }
 
         // T4, with the zip name rule (a dot replaced, no dot appended).
