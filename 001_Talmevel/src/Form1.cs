@@ -187,6 +187,7 @@ namespace Talmevel
 				BinaryReader br = new BinaryReader(fs);
 				long numBytes = new FileInfo(fileName).Length;
 				buff = br.ReadBytes((int)numBytes);
+				br.Close();
 			}
 			catch (Exception e)
 			{
@@ -276,7 +277,8 @@ namespace Talmevel
 				wsr = ws.SendRequest(strUserID, strPassword, strMessageType, sEncodedRequest);
 				ErrorCode = wsr.ErrorCode;
 				byte [] bBinaryResponse   = null;
-				bBinaryResponse = Convert.FromBase64String(wsr.Response);
+				// Only a zero code carries Base64 data; an error's Response is message text.
+				bBinaryResponse = ErrorCode == 0 ? Convert.FromBase64String(wsr.Response) : System.Text.Encoding.Default.GetBytes(wsr.Response);
 				File.WriteAllBytes(strRes, bBinaryResponse);
 				HandleResponse(ErrorCode, System.Text.Encoding.Default.GetString(bBinaryResponse), true);
 			}
@@ -300,9 +302,9 @@ namespace Talmevel
 					String      strZipFileName   = null;
 
 					// For example, C:\claims\b837.txt gives C:\claims\b837.zip, and a name with no
-					// dot just gets .zip appended.
+					// dot (a dot in a folder's name does not count) just gets .zip appended.
 					int iPos = strClaimFile.LastIndexOf('.');
-					if(iPos > 0)
+					if(iPos > strClaimFile.LastIndexOfAny(new char[] {'\\', '/'}) + 1)
 						strZipFileName += strClaimFile.Substring(0,iPos);
 					else
 						strZipFileName += strClaimFile;
@@ -412,17 +414,19 @@ namespace Talmevel
 
 		private void UnZipFile(string strFileName, string strSaveTo)
 		{
+			ZipInputStream s         = null;
+			FileStream streamWriter  = null;
 			try
 			{
 				strDebug = "UnZipFile :strFileName = " + strFileName;
 				ToDebug(strDebug);
 
-				ZipInputStream s         = 
+				s                        = 
 					new ZipInputStream(File.OpenRead(strFileName));
 				ZipEntry entry;
 				// All entries are joined into this one file in archive order. Entries whose name
 				// ends in a separator have an empty file name and are skipped.
-				FileStream streamWriter  = File.Create(strSaveTo);
+				streamWriter             = File.Create(strSaveTo);
 	  
         
 				while((entry = s.GetNextEntry()) != null) 
@@ -438,14 +442,15 @@ namespace Talmevel
 						// The buffer is sized from the entry header, so each Read returns at most
 						// that many bytes.
 						byte[] data = new byte[entry.Size]; 
+						long lRead = 0;
 						while(true) 
 						{ 
 							size = s.Read(data, 0, data.Length); 
 							if(size > 0)
 							{ 
-								// A 0x1A byte at the end of any chunk read is dropped before
-								// writing.
-								if(data[size-1] == 0x1A)
+								// A 0x1A byte that ends the entry is dropped before writing.
+								lRead += size;
+								if(lRead == entry.Size && data[size-1] == 0x1A)
 									size--;
 								streamWriter.Write(data, 0, size);
 							}
@@ -466,6 +471,13 @@ namespace Talmevel
 			catch(Exception ex)
 			{
 				DisplayError(ex);
+			}
+			finally
+			{
+				if(s != null)
+					s.Close();
+				if(streamWriter != null)
+					streamWriter.Close();
 			}
 		}
 		private bool ZipAFile(string strFile, Crc32 crc, ZipOutputStream s)

@@ -75,15 +75,12 @@ namespace ITS
 		[WebMethod]
 		public ITSReturn SendRequest(string sUserID, string sPassword, string sMessageType, string sEncodedRequest)
 		{
-			// Every answer, the wrong-login one included, comes back in Base64.
-			ITSReturn r = InvalidLogin();
-			if (CheckUser(sUserID, sPassword))
-			{
-				byte[] request = Convert.FromBase64String(sEncodedRequest ?? "");
-				r = Result(0, string.Format("{0} request of {1} bytes received from {2}", sMessageType, request.Length, sUserID));
-			}
-			r.Response = Convert.ToBase64String(Encoding.ASCII.GetBytes(r.Response));
-			return r;
+			// The answer comes back in Base64; an error, as in the other operations, is message text.
+			if (!CheckUser(sUserID, sPassword))
+				return InvalidLogin();
+			byte[] request = Convert.FromBase64String(sEncodedRequest ?? "");
+			string answer = string.Format("{0} request of {1} bytes received from {2}", sMessageType, request.Length, sUserID);
+			return Result(0, Convert.ToBase64String(Encoding.ASCII.GetBytes(answer)));
 		}
 
 		[WebMethod]
