@@ -144,8 +144,12 @@ namespace FeeImporter.Tests
             Module.LoadClinicsDatabases(ref combo);
             var clinics = combo.Items.Cast<ClinicDbClass>().ToList();
             Assert.Equal("fit_a", ((ClinicDbClass)combo.SelectedItem).DbName);
-            Assert.Contains(clinics, c => c.DbName == "fit_b" && c.ClinicName == "" && c.DbType == "MySql");
+            Assert.Contains(clinics, c => c.DbName == "fit_b" && c.ClinicName == "" && c.DbType == "MySql" && c.DbVersion == "4.0");
+            Assert.Contains(clinics, c => c.DbName == "fit_a" && c.DbVersion == "4.1.3");
             Assert.DoesNotContain(clinics, c => c.DbName == "fit_plain" || c.DbName == "mysql");
+            // Each item's version is read from its own database; the active one and its column count stay.
+            Assert.Equal(50, Module.FEECOLUMNCOUNT);
+            Assert.Equal("4.1.3", Module.GetDbVersion());
 
             Module.SelectedDatabase = "gone";
             Module.LoadClinicsDatabases(ref combo);

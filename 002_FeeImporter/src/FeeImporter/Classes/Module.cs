@@ -323,8 +323,8 @@ namespace FeeImporter.Classes
         --------------------------------------------------------------------------------*/
         public static void LoadClinicsDatabases(ref ComboBox cbo)
         {
-            // Each item records the current GetDbVersion result, which is one query per database
-            // against whichever database is active and also resets FEECOLUMNCOUNT each time.
+            // Each item records the GetDbVersion result of its own database; the active database
+            // (SelectedDatabase) and FEECOLUMNCOUNT are put back after each one.
             var _itemChosen = false;
             var clinDB = new SortedList();
 
@@ -334,6 +334,8 @@ namespace FeeImporter.Classes
 
             for (int i = 0; i < clinDB.Count; i++)
             {
+                var feeColumnCount = FEECOLUMNCOUNT;
+                Module.ChangeDatabase(clinDB.GetKey(i).ToString());
                 var clinClass = new ClinicDbClass
                                     {
                                         DbName = clinDB.GetKey(i).ToString(),
@@ -341,6 +343,8 @@ namespace FeeImporter.Classes
                                         DbVersion = Module.GetDbVersion(),
                                         DbType = Module.Idb.ToString()
                                     };
+                Module.ChangeDatabase(SelectedDatabase);
+                FEECOLUMNCOUNT = feeColumnCount;
 
                 cbo.Items.Add(clinClass);
                 // Selects the row matching SelectedDatabase; this relies on item i matching
