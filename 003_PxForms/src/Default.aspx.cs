@@ -85,7 +85,7 @@ namespace PxForms
 
             }
 
-            _wcfProxy = new WcfProxy(_deviceMAC);
+            _wcfProxy = new WcfProxy(_deviceMAC ?? "");
             WriteLog("Page_Load END");
         }
 
@@ -163,7 +163,7 @@ namespace PxForms
            
             TextWriter tw = null;
 
-            tw   = File.AppendText("C:\\POWERPTX\\pxformslog.txt");
+            tw   = new StreamWriter(new FileStream("C:\\POWERPTX\\pxformslog.txt", FileMode.Append, FileAccess.Write, FileShare.ReadWrite));
 
             if (tw != null)
             {

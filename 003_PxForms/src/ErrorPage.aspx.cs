@@ -44,8 +44,8 @@ namespace PxForms
                 //We now know we are dealing with an HttpUnhandledException that has the real error in its InnerException:
                 InnerException = error.InnerException;
 
-                httpErrorType = error.GetType().ToString();
-                httpErrorMesssage = error.Message;
+                httpErrorType = InnerException.GetType().ToString();
+                httpErrorMesssage = InnerException.Message;
                 httpErrorStackTrace = error.StackTrace + System.Environment.NewLine + InnerException.Message + System.Environment.NewLine + InnerException.StackTrace;
             }
 

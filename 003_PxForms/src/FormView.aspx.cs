@@ -114,9 +114,10 @@ namespace PxForms
             if (!IsPostBack)
             {
                 HttpRequest req = System.Web.HttpContext.Current.Request;
-                // The first browser language that starts with "fr" or "en" wins. If none matches,
-                // Resource.Culture keeps its current value.
-                foreach (string lang in req.UserLanguages)
+                // The first browser language that starts with "fr" or "en" wins. If none matches (or
+                // the browser sends none), Resource.Culture keeps its current value, and while it has
+                // none the thread keeps its own culture.
+                foreach (string lang in req.UserLanguages ?? new string[0])
                 {
                     if ((lang != null) && lang.StartsWith("fr"))
                     {
@@ -134,8 +135,8 @@ namespace PxForms
                     }
                 }
 
-                Thread.CurrentThread.CurrentCulture = Resource.Culture;
-                Thread.CurrentThread.CurrentUICulture = Resource.Culture;
+                Thread.CurrentThread.CurrentCulture = Resource.Culture ?? Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentUICulture = Resource.Culture ?? Thread.CurrentThread.CurrentUICulture;
             }
 
             // The form is fetched and rebuilt in OnInit on every request, postbacks included. The
@@ -953,6 +954,7 @@ namespace PxForms
 
                 // Compute aspect ratio of the rectangle containing the picture
                 double sourceAspectRatio = bitmap.Size.Width / (double)bitmap.Size.Height;
+                bitmap.Dispose();
                 double destinationAspectRatio = properties.m_width / (double)properties.m_height;
                 bool widthGreater = ((sourceAspectRatio / destinationAspectRatio) >= 1);
 
@@ -993,12 +995,12 @@ namespace PxForms
 
             // Back and fore colors
             Color color = Color.FromArgb(sigPadProperties.m_backA, sigPadProperties.m_backR, sigPadProperties.m_backG, sigPadProperties.m_backB);
-            if (color != Color.Transparent)
+            if (color.ToArgb() != Color.Transparent.ToArgb())
             {
                 sigPad.BackColor = color;
             }
             color = Color.FromArgb(sigPadProperties.m_foreA, sigPadProperties.m_foreR, sigPadProperties.m_foreG, sigPadProperties.m_foreB);
-            if (color != Color.Transparent)
+            if (color.ToArgb() != Color.Transparent.ToArgb())
             {
                 sigPad.ForeColor = color;
             }

@@ -193,13 +193,13 @@ namespace PxForms
     {
         public string ServiceAddress {
             get { 
-                return GetSectionValue("surveyDataServiceAddresses","serviceAddress");
+                return String.IsNullOrEmpty(_serviceAddress) ? GetSectionValue("surveyDataServiceAddresses","serviceAddress") : _serviceAddress;
             }
         }
 
         public string ClientAddress {
             get {
-                return GetSectionValue("surveyDataServiceAddresses","clientAddress");
+                return String.IsNullOrEmpty(_clientAddress) ? GetSectionValue("surveyDataServiceAddresses","clientAddress") : _clientAddress;
             }
         }
 
@@ -373,8 +373,8 @@ namespace PxForms
             string mapping = "";
             try
             {
-                SSSender _client = new WCFLib.SSSender(ServiceAddress, ClientAddress);
-                mapping = _client.RegisterDevice(deviceName);
+                using (SSSender _client = new WCFLib.SSSender(ServiceAddress, ClientAddress))
+                    mapping = _client.RegisterDevice(deviceName);
             }
             catch (Exception e)
             {
@@ -447,7 +447,7 @@ namespace PxForms
             if (File.Exists(_devFile))
             {
                 TextWriter writer = null;
-                writer = File.AppendText(@"C:\LANNOTO\" + _logFileName);
+                writer = new StreamWriter(new FileStream(@"C:\LANNOTO\" + _logFileName, FileMode.Append, FileAccess.Write, FileShare.ReadWrite));
                 if (writer != null)
                 {
                     writer.WriteLine("WcfProxy :" + DateTime.Now.ToString() + " " + message);

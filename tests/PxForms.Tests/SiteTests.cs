@@ -48,6 +48,9 @@ namespace PxForms.Tests
             Assert.Contains("alert('No forms to display.')", browser.Html);
 
             OpenForm();
+            // A proxy given its addresses reaches the service through them, with no settings of its own.
+            string device = Path.GetFileNameWithoutExtension(Browser.QueueForm());
+            Assert.True(new WcfProxy(device, Browser.Site, "http://127.0.0.1:8089/SurveyDataService").HasSurveyForm());
         }
 
         // P2: the form drawn, answered and sent.
@@ -139,7 +142,7 @@ namespace PxForms.Tests
         public void ErrorPage_ShowsAnUnhandledError()
         {
             var browser = new Browser().Get("PictureViewer.aspx");
-            Assert.Contains("id=\"ErrorTypeName\">System.Web.HttpUnhandledException", browser.Html);
+            Assert.Contains("id=\"ErrorTypeName\">System.ArgumentNullException", browser.Html);
             Assert.Contains("Value cannot be null.", browser.Html);
             Assert.Contains("PxForms.PictureViewer.Page_Load", browser.Html);
             Assert.Contains("href=\"Default.aspx\"", browser.Html);

@@ -74,7 +74,7 @@ namespace PxForms.Controls
                 string top = customMessageText.Style["top"];
                 if (left != null) left = left.Replace("px", "");
                 if (top != null) top = top.Replace("px", "");
-                return new Point(Convert.ToInt32(left),Convert.ToInt32(top));
+                return new Point(Convert.ToInt32(left) - 3,Convert.ToInt32(top) - 3);
             }
             set
             {
@@ -224,6 +224,7 @@ namespace PxForms.Controls
 
                     System.ComponentModel.TypeConverter tc = System.ComponentModel.TypeDescriptor.GetConverter(btm.GetType());
                     byte[] image = (byte[])tc.ConvertTo(btm, typeof(byte[]));
+                    btm.Dispose();
                     
                     return Convert.ToBase64String(image as byte[]);
                 }
