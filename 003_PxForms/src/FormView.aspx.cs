@@ -52,9 +52,9 @@ namespace PxForms
             string script = "<script language=\"javascript\">\n" +
                             "function noBack(){window.history.forward(1)}\n" +
                             "noBack();\n" +
-                            "window.inhibited_load=noBack;\n" +
+                            "window.onload=noBack;\n" +
                             "window.onpageshow=function(evt){if(evt.persisted)noBack()};\n" +
-                            "window.inhibited_unload=function(){void(0)};\n" +
+                            "window.onunload=function(){void(0)};\n" +
                             "\n</script>";
             ClientScript.RegisterStartupScript(Page.GetType(), "clientScript", script);
             base.OnPreRender(e);
