@@ -92,7 +92,7 @@ namespace Talmevel
 				for(int j=0; j<args.Length; j++)
 				{
 					if(j == 0)
-					     StartMode =  int.Parse(args[j].ToString());
+					     StartMode =  int.Parse(args[j]);
 					else if(j == 1)
 				         strUserID = args[j];
 					else if(j == 2)
@@ -111,7 +111,7 @@ namespace Talmevel
 				string str = ObmeVioIni.ReadString("StartMode");
 				// An empty StartMode keeps TALMEVEL_REALTIME.
 				if(str.Length>0)
-				  StartMode = int.Parse(str.ToString());
+				  StartMode = int.Parse(str);
 				strUserID = ObmeVioIni.ReadString("UserID");
 				strPassword = ObmeVioIni.ReadString("Password");
 				strMessageType = ObmeVioIni.ReadString("MessageType");
@@ -247,7 +247,7 @@ namespace Talmevel
 			{
 				DisplayError(ex);
 			}
-			return ErrorCode == 0 ? true : false;
+			return ErrorCode == 0;
 		}
 
 		private void Talmevel_ChangePassword()
@@ -276,9 +276,8 @@ namespace Talmevel
 			
 				wsr = ws.SendRequest(strUserID, strPassword, strMessageType, sEncodedRequest);
 				ErrorCode = wsr.ErrorCode;
-				byte [] bBinaryResponse   = null;
 				// Only a zero code carries Base64 data; an error's Response is message text.
-				bBinaryResponse = ErrorCode == 0 ? Convert.FromBase64String(wsr.Response) : System.Text.Encoding.Default.GetBytes(wsr.Response);
+				byte [] bBinaryResponse = ErrorCode == 0 ? Convert.FromBase64String(wsr.Response) : System.Text.Encoding.Default.GetBytes(wsr.Response);
 				File.WriteAllBytes(strRes, bBinaryResponse);
 				HandleResponse(ErrorCode, System.Text.Encoding.Default.GetString(bBinaryResponse), true);
 			}
@@ -328,8 +327,7 @@ namespace Talmevel
 						byte [] bData = readByteArrayFromFile(strZipFileName);
 						if(bData != null)
 						{
-							string  sEncodedPutFile   = string.Empty;      
-							sEncodedPutFile  =  Convert.ToBase64String (bData, 0, bData.Length);
+							string  sEncodedPutFile   = Convert.ToBase64String (bData, 0, bData.Length);
 							
 							wsr = ws.PutFile(strUserID, strPassword, strMessageType, sEncodedPutFile);
 							ErrorCode = wsr.ErrorCode;
@@ -356,8 +354,7 @@ namespace Talmevel
 				// Only a zero code carries data, and then Response holds zip bytes, not a message.
 				if(ErrorCode == 0)
 				{
-					byte [] bData = null;
-					bData = Convert.FromBase64String(wsr.Response);
+					byte [] bData = Convert.FromBase64String(wsr.Response);
 
 					// This relative path is written in the current directory and overwritten on
 					// every download.
@@ -543,11 +540,11 @@ namespace Talmevel
 		}
 		private void DisplayError(string Error)
 		{
-			System.Windows.Forms.MessageBox.Show(Error.ToString(), 
+			System.Windows.Forms.MessageBox.Show(Error, 
 				strITSTitle, 
 				System.Windows.Forms.MessageBoxButtons.OK, 
 				System.Windows.Forms.MessageBoxIcon.Error);
-			ToLogFile(Error.ToString());
+			ToLogFile(Error);
 		}
 		private void ToLogFile(string strString)
 		{

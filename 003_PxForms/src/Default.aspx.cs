@@ -161,16 +161,10 @@ namespace PxForms
                 return;
             }
            
-            TextWriter tw = null;
+            TextWriter tw = new StreamWriter(new FileStream("C:\\POWERPTX\\pxformslog.txt", FileMode.Append, FileAccess.Write, FileShare.ReadWrite));
 
-            tw   = new StreamWriter(new FileStream("C:\\POWERPTX\\pxformslog.txt", FileMode.Append, FileAccess.Write, FileShare.ReadWrite));
-
-            if (tw != null)
-            {
-
-                tw.WriteLine("WcfProxy :" + DateTime.Now.ToString() + " " + message);
-                tw.Close();
-            }
+            tw.WriteLine("WcfProxy :" + DateTime.Now.ToString() + " " + message);
+            tw.Close();
         }
     }
 }

@@ -186,7 +186,7 @@ namespace PxForms
                       
                 // The overwrite check only matters on a postback. On the first load a form just
                 // fetched is shown whatever the flag says.
-                if (IsPostBack && flag != false)
+                if (IsPostBack && flag)
                 {
                     Alert.Show("The current form has been deleted from the server. All data will be lost!");
                     Response.Redirect("default.aspx");
@@ -546,11 +546,11 @@ namespace PxForms
             if (prop.m_splitterOrientation == Orientation.Horizontal)
             {
                 answerPanel.Style["left"] = "6px";
-                answerPanel.Style["top"] = ((int)(questionHeight + 18)).ToString() + "px";
+                answerPanel.Style["top"] = (questionHeight + 18).ToString() + "px";
             }
             else
             {
-                answerPanel.Style["left"] = ((int)(questionWidth + 18)).ToString() + "px";
+                answerPanel.Style["left"] = (questionWidth + 18).ToString() + "px";
                 answerPanel.Style["top"] = "6px";
             }
 

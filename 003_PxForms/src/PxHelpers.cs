@@ -446,13 +446,9 @@ namespace PxForms
             string _devFile = @"c:\lannoto\pxformsdebug.txt";
             if (File.Exists(_devFile))
             {
-                TextWriter writer = null;
-                writer = new StreamWriter(new FileStream(@"C:\LANNOTO\" + _logFileName, FileMode.Append, FileAccess.Write, FileShare.ReadWrite));
-                if (writer != null)
-                {
-                    writer.WriteLine("WcfProxy :" + DateTime.Now.ToString() + " " + message);
-                    writer.Close();
-                }
+                TextWriter writer = new StreamWriter(new FileStream(@"C:\LANNOTO\" + _logFileName, FileMode.Append, FileAccess.Write, FileShare.ReadWrite));
+                writer.WriteLine("WcfProxy :" + DateTime.Now.ToString() + " " + message);
+                writer.Close();
             }
         }
     }

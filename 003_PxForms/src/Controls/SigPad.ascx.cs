@@ -28,7 +28,7 @@ namespace PxForms.Controls
         {
             get
             {
-                return (bool)Convert.ToBoolean(hasSignature.Value);
+                return Convert.ToBoolean(hasSignature.Value);
             }
         }
 
@@ -226,7 +226,7 @@ namespace PxForms.Controls
                     byte[] image = (byte[])tc.ConvertTo(btm, typeof(byte[]));
                     btm.Dispose();
                     
-                    return Convert.ToBase64String(image as byte[]);
+                    return Convert.ToBase64String(image);
                 }
                 else 
                 {

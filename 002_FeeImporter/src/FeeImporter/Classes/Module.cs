@@ -284,9 +284,7 @@ namespace FeeImporter.Classes
             }
             catch (Exception ex)
             {
-                var sb = new StringBuilder();
-                sb.Append(ex.Message);
-                Log.LogThis("GetProvLongName error:  " + sb, eloglevel.error);
+                Log.LogThis("GetProvLongName error:  " + ex.Message, eloglevel.error);
                 return longname;
             }
         }
@@ -309,9 +307,7 @@ namespace FeeImporter.Classes
             }
             catch (Exception ex)
             {
-                var sb = new StringBuilder();
-                sb.Append(ex.Message);
-                Log.LogThis("GetProvLongName error:  " + sb, eloglevel.error);
+                Log.LogThis("GetProvLongName error:  " + ex.Message, eloglevel.error);
                 return abr;
             }
         }
@@ -326,11 +322,10 @@ namespace FeeImporter.Classes
             // Each item records the GetDbVersion result of its own database; the active database
             // (SelectedDatabase) and FEECOLUMNCOUNT are put back after each one.
             var _itemChosen = false;
-            var clinDB = new SortedList();
 
 
             cbo.Items.Clear();
-            clinDB = Module.Idb.MyDatabases("SHOW DATABASES");
+            var clinDB = Module.Idb.MyDatabases("SHOW DATABASES");
 
             for (int i = 0; i < clinDB.Count; i++)
             {
@@ -359,7 +354,7 @@ namespace FeeImporter.Classes
             // the selection.
             if (!_itemChosen)
             {
-                cbo.SelectedIndex = cbo.SelectedIndex = cbo.Items.Count - 1;
+                cbo.SelectedIndex = cbo.Items.Count - 1;
             }
             // Lets the combo box repaint before the caller goes on with more database work.
             Application.DoEvents();
@@ -381,8 +376,7 @@ namespace FeeImporter.Classes
         {
             try
             {
-                string desc = Module.Idb.GetFeeDesc(code);
-                return desc;
+                return Module.Idb.GetFeeDesc(code);
             }
             catch (Exception ex)
             {
@@ -406,8 +400,7 @@ namespace FeeImporter.Classes
             try
             {
                 var sql = "SELECT * FROM FEESCH WHERE FSCH_CODE = '" + (schedule ?? "").Replace("'", "''") + "'";
-                var res = Module.Idb.RecExists(sql);
-                return res;
+                return Module.Idb.RecExists(sql);
             }
             catch (Exception ex)
             {
