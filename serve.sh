@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Serves the ASP.NET parts with fastcgi-mono-server4 behind nginx on 127.0.0.1:
 #   /ITS  stubs/ITS, the claims service stand-in (http://127.0.0.1:$PORT/ITS/ITSWS.asmx)
-#   /     003_PxForms (http://127.0.0.1:$PORT/Default.aspx)
+#   /     PxForms (http://127.0.0.1:$PORT/Default.aspx)
 # and starts the survey data service stand-in (stubs/SurveyDataService) on 127.0.0.1:8089, its
 # data in $SURVEY_DATA (default stubs/SurveyDataService/data).
 # Usage: ./serve.sh start | stop      (PORT defaults to 8088; logs in $SERVE_DIR)
@@ -52,7 +52,7 @@ CONF
   nohup mono "$root/stubs/SurveyDataService/bin/Debug/net48/SurveyDataService.exe" \
     http://127.0.0.1:8089/SurveyDataService "$SURVEY_DATA" > "$dir/survey.log" 2>&1 &
   echo $! > "$dir/survey.pid"
-  MONO_IOMAP=all nohup fastcgi-mono-server4 "/applications=/ITS:$root/stubs/ITS,/:$root/003_PxForms/src" \
+  MONO_IOMAP=all nohup fastcgi-mono-server4 "/applications=/ITS:$root/stubs/ITS,/:$root/PxForms/src" \
     "/socket=tcp:127.0.0.1:$FCGI_PORT" > "$dir/mono.log" 2>&1 &
   echo $! > "$dir/mono.pid"
   nginx -c "$dir/nginx.conf"

@@ -4,7 +4,7 @@
 set -eu
 cd "$(dirname "$0")"
 dotnet build PracticeOffice.slnx
-./002_FeeImporter/mariadb.sh
+./FeeImporter/mariadb.sh
 ./serve.sh start
 trap './serve.sh stop' EXIT
 MONO_IOMAP=all xvfb-run -a dotnet test PracticeOffice.slnx --no-build

@@ -16,7 +16,7 @@ namespace FeeImporter.Tests
 
         static Install()
         {
-            string schema = File.ReadAllText(Path.Combine(Root(), "002_FeeImporter", "src", "FeeImporter", "Schema", "mysql.sql"));
+            string schema = File.ReadAllText(Path.Combine(Root(), "FeeImporter", "src", "FeeImporter", "Schema", "mysql.sql"));
             Sql("DROP DATABASE IF EXISTS fit_a; CREATE DATABASE fit_a; USE fit_a;" + schema +
                 "INSERT INTO sysparm VALUES ('4.1.3'); INSERT INTO provcd VALUES ('ON','Ontario'),('QC','Quebec');" +
                 "INSERT INTO FEESCH VALUES ('ODA','Ontario Dental Association'),('O''X','Office extra');" +
