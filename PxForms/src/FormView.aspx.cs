@@ -182,11 +182,11 @@ namespace PxForms
                 }
 
                 _wcfProxy.WriteLog("OnInit: hidden " + hidden);
-                bool flag = _wcfProxy.IsFormOverwritten(hidden);
+                bool isOverwritten = _wcfProxy.IsFormOverwritten(hidden);
                       
                 // The overwrite check only matters on a postback. On the first load a form just
                 // fetched is shown whatever the flag says.
-                if (IsPostBack && flag)
+                if (IsPostBack && isOverwritten)
                 {
                     Alert.Show("The current form has been deleted from the server. All data will be lost!");
                     Response.Redirect("default.aspx");

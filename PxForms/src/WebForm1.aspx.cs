@@ -26,8 +26,8 @@ namespace PxForms
         {
             string localAddr = "";
             // Prefers an IPv4 address; if several resolve, the last IPv4 one in the list wins.
-            IPAddress[] deviceName = Dns.GetHostAddresses(Request.ServerVariables["remote_addr"]);
-            foreach (IPAddress ip in deviceName)
+            IPAddress[] addresses = Dns.GetHostAddresses(Request.ServerVariables["remote_addr"]);
+            foreach (IPAddress ip in addresses)
             {
                 if (ip.AddressFamily == AddressFamily.InterNetwork)
                 {
@@ -38,8 +38,8 @@ namespace PxForms
             // neither exists.
             if (localAddr == "")
             {
-                deviceName = Dns.GetHostAddresses(Request.ServerVariables["remote_addr"]);
-                foreach (IPAddress ip in deviceName)
+                addresses = Dns.GetHostAddresses(Request.ServerVariables["remote_addr"]);
+                foreach (IPAddress ip in addresses)
                 {
                     if (ip.AddressFamily == AddressFamily.InterNetworkV6)
                     {

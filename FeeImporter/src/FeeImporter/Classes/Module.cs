@@ -457,16 +457,16 @@ namespace FeeImporter.Classes
 
                 // Version needs at least major.minor; "4" or text throws and falls to the catch,
                 // which keeps 50 columns. For example "4.1.3" gives 50 and "3.9" gives 20.
-                var major = new Version(DbVersion);
-                if (major.Major >= 4 && major.Minor >= 2)
+                var version = new Version(DbVersion);
+                if (version.Major >= 4 && version.Minor >= 2)
                 {
                     FEECOLUMNCOUNT = 50;
                 }
-                else if (major.Major >= 4 && major.Minor == 1)
+                else if (version.Major >= 4 && version.Minor == 1)
                 {
                     FEECOLUMNCOUNT = 50;
                 }
-                else if (major.Major >= 4 && major.Minor == 0)
+                else if (version.Major >= 4 && version.Minor == 0)
                 {
                     FEECOLUMNCOUNT = 20;
                 }
@@ -476,7 +476,7 @@ namespace FeeImporter.Classes
                 }
 
 
-                return major.ToString();
+                return version.ToString();
 
             }
             catch (Exception ex)
